@@ -1,0 +1,303 @@
+using System;
+using ParserInterfaces;
+using System.IO;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using System.Globalization;
+using Errors;
+
+namespace DataParser
+{
+   /// <summary>
+   /// Sends each item of a Google Workspace activity export to a parser chosen by its
+   /// applicationName; one item can yield several events.
+   /// </summary>
+   public class GSuiteParser : MetaDataParser, IParser
+    {
+        //--------------------------------------------
+        private string componentName;
+        public GSuiteParser(string compName)
+        {
+            this.componentName = compName;
+        }
+        //------------------------------------------
+        public IEnumerable<AuditEvent> ParseEvents(string filePath)
+        {
+            IEnumerable<AuditEvent> events = null;
+            try
+            {
+                FileInfo f = new FileInfo(filePath);
+                ParseMetaDataXML(f.Directory.Parent.Parent.FullName);
+                string fileText = File.ReadAllText(filePath);
+                JObject json = ParseJson(fileText);
+
+                // Items are filtered before being expanded, so rejected items never reach an app
+                // parser.
+                if (json != null && json["items"] != null)
+                    events = (from jEvent in json["items"]
+                              where ConditionsSatisfied(jEvent)
+                              select jEvent).SelectMany(evt => SelectMappedMultiple(evt))
+                                .Select(evt => SelectManipulated(evt))
+                                .Where(evt => !SpecificationFilters.Satisfied(evt));
+            }
+            catch (Exception e)
+            {
+                throw new SysazoCustomException("Error in parsing events for GSuite", e.GetInnermostException());
+            }
+            return events;
+        }
+        //------------------------------------------
+        private bool ConditionsSatisfied(JToken item)
+        {
+            // Items with no id or with an unlisted application pass through.
+            bool conditionSatisfied = true;
+            string applicationName = null;
+            if (item["id"] != null)
+            {
+                applicationName = (string)item["id"]["applicationName"];
+            }
+            switch (applicationName)
+            {               
+                case "drive":
+                    { 
+                        JObject primary = new JObject();
+                        primary.Add("name", "primary_event");
+                        primary.Add("boolValue", true);
+                        // A drive item is kept only when at least one of its events has a
+                        // parameter named primary_event with boolValue true.
+                        conditionSatisfied = (from e in item["events"]
+                         where e["parameters"].Contains(primary, new EqualityComparerTwoValue("name", "boolValue"))
+                         select e).Any();
+                    }
+                    break;
+                case "gplus":
+                    {
+                        // Google+ items are always dropped.
+                        conditionSatisfied = false;
+                        break;
+                    }
+            }
+            return conditionSatisfied;
+        }
+        //------------------------------------------
+        private AuditEvent SelectMapped(JToken evt)
+        {
+            string appName = null;
+            if (evt["id"] != null)
+            {
+                appName = (string)evt["id"]["applicationName"];
+            }
+            IGSuiteParser gP = null;
+            switch (appName)
+            {
+                
+                case "drive":
+                    gP = new GDriveParser(this);
+                    break;
+                case "login":
+                    gP = new GLoginsParser(this);
+                    break;
+                case "saml":
+                    gP = new GSAMLParser(this);
+                    break;              
+                case "token":
+                    gP = new GTokenParser(this);
+                    break;
+            }
+
+            AuditEvent ae = null;
+            // Only apps with no specific parser build an event here; for drive, login, saml and
+            // token this returns null.
+            if (gP == null)
+            {
+                string path = (string)GetFieldObjectName(evt);
+                string objType = (string)GetFieldObjectType(evt);
+                string who = (string)GetFieldWho(evt);
+                DateTime when = (DateTime)GetFieldWhen(evt);
+                string op = (string)GetFieldOperation(evt);
+                string what = (string)GetFieldWhat(evt);
+                string where = (string)GetFieldWhere(evt);
+                string whereServer = "GSuite";
+                string comp = "";
+                string severity = "";
+                ae = new AuditEvent(whereServer, path, objType, who, when, op, what, where, severity, comp);
+            }
+            return ae;
+        }
+        //---------------------------
+        private IEnumerable<AuditEvent> SelectMappedMultiple(JToken evt)
+        {
+            string appName = null;
+            if (evt["id"] != null)
+            {
+                appName = (string)evt["id"]["applicationName"];
+            }
+            IGSuiteParser gP = null;
+            switch (appName)
+            {
+
+                case "drive":
+                   gP = new GDriveParser(this);
+                    break;
+
+                case "login":
+                    gP = new GLoginsParser(this);
+                    break;
+
+                case "saml":
+                    gP = new GSAMLParser(this);
+                    break;
+
+                case "mobile":
+                    gP = new GMobileParser(this);
+                    break;
+
+                case "token":
+                    gP = new GTokenParser(this);
+                    break;
+
+                case "groups":
+                    gP = new GGroupParser(this);
+                    break;
+
+                case "rules":
+                    gP = new GRulesParser(this);
+                    break;
+
+                case "chat":
+                    gP = new GHangoutParser(this);
+                    break;
+
+                case "calendar":
+                    gP = new GCalendarParser(this);
+                    break;
+
+                case "admin":
+                    gP = new GAdminParser(this);
+                    break;
+            }
+
+            List<AuditEvent> aes = null;
+            if (gP != null)
+            {
+                // Each app parser may split a single item into several audit events.
+                aes = gP.SelectMappedMultiple(evt).ToList();
+            }
+            else
+            {
+                string path = (string)GetFieldObjectName(evt);
+                string objType = (string)GetFieldObjectType(evt);
+                string who = (string)GetFieldWho(evt);
+                DateTime when = (DateTime)GetFieldWhen(evt);
+                string op = (string)GetFieldOperation(evt);
+                string what = (string)GetFieldWhat(evt);
+                string where = (string)GetFieldWhere(evt);
+                string whereServer = "GSuite";
+                // Unlike SelectMapped, this fallback sets the component and converts the time to
+                // local.
+                string comp = componentName;
+                string severity = "";
+                when = when.ToLocalTime();
+                AuditEvent ae = new AuditEvent(whereServer, path, objType, who, when, op, what, where, severity, comp);
+                aes = new List<AuditEvent>();
+                aes.Add(ae);
+            }
+            return aes;
+        }
+        //-------------------------------------------
+        public override JToken GetFieldWhere(JToken evt)
+        {
+            JToken x = base.GetFieldWhere(evt);
+            // Empty or missing locations become "N/A" so that every event has a Where value.
+            if (x == null || x.ToString() == String.Empty)
+            {
+                x = "N/A";
+            }
+            return x;
+        }
+        //------------------------------------------
+        public string GetFieldComponentName(JToken evt)
+        {
+            return componentName;
+        }
+        //------------------------------------------
+        public override JToken GetFieldWhen(JToken evt)
+        {
+            string dtString = base.GetFieldWhen(evt).ToString();
+
+            var cultureInfo = new CultureInfo("en-US");
+            CultureInfo ci = CultureInfo.CurrentCulture;
+            string isos = "";
+            var formats = new List<string>();
+            formats = ci.DateTimeFormat.GetAllDateTimePatterns().ToList();
+
+            foreach (var item in formats)
+            {
+                isos = isos + item + Environment.NewLine;
+            }
+
+            // A day-first pattern is appended to the current culture's patterns so such timestamps
+            // still parse.
+            if (!formats.Contains("dd/MM/yyyy HH:mm:ss"))
+                formats.Add("dd/MM/yyyy HH:mm:ss");
+
+            DateTime parsedDate = DateTime.Now;
+            // The result of TryParseExact is ignored; when no pattern matches, parsedDate is
+            // DateTime.MinValue, not Now.
+            DateTime.TryParseExact(dtString, formats.ToArray(), System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsedDate);
+            // A parsed value has Unspecified kind, so ToLocalTime treats it as UTC.
+            parsedDate = parsedDate.ToLocalTime();
+            return (DateTime)parsedDate;
+        }
+        //----------------------------------------------
+        public JToken GetEventParameterFieldValue(JToken evt, string fieldName, JObject parameter)
+        {
+            JToken x = null;
+            try
+            {
+                JToken parameters = evt["parameters"];
+                // First throws when no parameter matches; the catch below then returns null, not
+                // "N/A".
+                JToken parameter0 = (from p in parameters
+                                     where (new EqualityComparerOneValue("name")).Equals(p, parameter)
+                                     select p).First();
+                if (parameter0 != null)
+                {
+                    x = parameter0[fieldName];
+                }
+                // A matching parameter without the field gives "N/A".
+                if (x == null)
+                {
+                    x = "N/A";
+                }
+
+                else if (x is JArray)
+                {
+                    string raw = x.ToString();
+                    // Array values lose only their outer brackets, so ["a","b"] becomes the
+                    // quoted, comma-separated text inside them, with its line breaks kept.
+                    x = raw.Substring(1, raw.Length - 2);
+                }
+            }
+            catch (Exception) { }
+            return x;
+        }
+        //--------------------------------------------
+        public bool EventParameterFieldValueExists(JToken evt, string fieldName, JObject parameter)
+        {
+            // Returns false when the event has no parameters, since the failed query lands in the
+            // empty catch.
+            bool x = false;
+            try
+            {
+                JToken parameters = evt["parameters"];
+                x = (from p in parameters
+                           where (new EqualityComparerOneValue("name")).Equals(p, parameter)
+                           select p).Any();
+            }
+            catch (Exception) { }
+            return x;
+        }
+    }
+}
