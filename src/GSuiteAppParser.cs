@@ -17,7 +17,7 @@ namespace DataParser
         protected GSuiteParser gSuiteParser;
         private string objectNameParameter;
         private string objectTypeParameter;
-        private string whatParameter;
+        protected string whatParameter;
         public GSuiteAppParser(GSuiteParser parser, string objectNameParameter, string objectTypeParameter, string whatParameter)
         {
             this.gSuiteParser = parser;

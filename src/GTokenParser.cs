@@ -15,7 +15,7 @@ namespace DataParser
         //----------------------------------------
         protected override string GetWhat(JToken evt)
         {
-            return GetParameterValue(evt, "scope", "multiValue");
+            return GetParameterValue(evt, whatParameter, "multiValue");
         }
     }
 }
