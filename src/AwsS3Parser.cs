@@ -73,14 +73,14 @@ namespace DataParser
         {
             base.SelectManipulated(auditEvent);
             string[] split0 = { "/" };
-            string[] objArray = auditEvent.ObjectName.Split(split0, StringSplitOptions.RemoveEmptyEntries);
+            string[] objArray = (auditEvent.ObjectName ?? "").Split(split0, StringSplitOptions.RemoveEmptyEntries);
             // Rules are tried in order, so a path with one segment, such as "bucket/", is a Bucket
             // even though it ends with a slash.
             if (string.IsNullOrEmpty(auditEvent.ObjectType) || auditEvent.Operation == "HeadBucket" || auditEvent.Operation.StartsWith("REST.") || objArray.Length == 1)
             {
                 auditEvent.ObjectType = "Bucket";
             }
-            else if (auditEvent.ObjectName.EndsWith("/") || auditEvent.Operation == "ListObjects" || auditEvent.Operation == "ListObjects - Failed" || auditEvent.Operation == "ListObjects - failed")
+            else if ((auditEvent.ObjectName ?? "").EndsWith("/") || auditEvent.Operation == "ListObjects" || auditEvent.Operation == "ListObjects - Failed" || auditEvent.Operation == "ListObjects - failed")
             {
                 auditEvent.ObjectType = "Folder";
             }
@@ -95,9 +95,7 @@ namespace DataParser
                 auditEvent.Who = "Root";
             }
             string[] split1;
-            // Who is assumed non-null here; a null Who that slipped past the root check throws
-            // before the N/A defaults below run.
-            if (auditEvent.Who.StartsWith("arn:"))
+            if (!string.IsNullOrEmpty(auditEvent.Who) && auditEvent.Who.StartsWith("arn:"))
             {
                 split1 = new string[] { ":" };
                 string[] strArray = auditEvent.Who.Split(split1, StringSplitOptions.RemoveEmptyEntries);

@@ -243,10 +243,11 @@ namespace DataParser
                 formats.Add("dd/MM/yyyy HH:mm:ss");
 
             DateTime parsedDate = DateTime.Now;
-            // The result of TryParseExact is ignored; when no pattern matches, parsedDate is
-            // DateTime.MinValue, not Now.
-            DateTime.TryParseExact(dtString, formats.ToArray(), System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsedDate);
-            // A parsed value has Unspecified kind, so ToLocalTime treats it as UTC.
+            // When no pattern matches, such as for an ISO string, the current culture's own
+            // parsing is tried, keeping the zone that the text names.
+            if (!DateTime.TryParseExact(dtString, formats.ToArray(), System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsedDate))
+                DateTime.TryParse(dtString, ci, DateTimeStyles.RoundtripKind, out parsedDate);
+            // A value parsed without a zone has Unspecified kind, so ToLocalTime treats it as UTC.
             parsedDate = parsedDate.ToLocalTime();
             return (DateTime)parsedDate;
         }

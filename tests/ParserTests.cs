@@ -27,6 +27,10 @@ namespace Tests
             {'eventSource':'s3.amazonaws.com','eventTime':'2026-01-02T03:06:00Z','eventName':'GetBucketAcl','eventType':'AwsApiCall','sourceIPAddress':'203.0.113.5',
              'userIdentity':{'arn':'arn:aws:iam::111122223333:user/alice'},
              'resources':[{'type':'AWS::S3::Bucket','ARN':'arn:aws:s3:::finance'}]},
+            {'eventSource':'s3.amazonaws.com','eventTime':'2026-01-02T03:06:30Z','eventName':'ListBuckets','eventType':'AwsApiCall','sourceIPAddress':'203.0.113.5',
+             'userIdentity':{'arn':'arn:aws:iam::111122223333:user/alice'}},
+            {'eventSource':'s3.amazonaws.com','eventTime':'2026-01-02T03:06:40Z','eventName':'GetObject','eventType':'AwsApiEvent','sourceIPAddress':'198.51.100.9',
+             'userIdentity':{'type':'AWSAccount','accountId':'anonymous'},'resources':[{'type':'AWS::S3::Object','ARN':'arn:aws:s3:::public/logo.png'}]},
             {'eventSource':'ec2.amazonaws.com','eventTime':'2026-01-02T03:07:00Z','eventName':'RunInstances','eventType':'AwsApiCall','sourceIPAddress':'203.0.113.5',
              'userIdentity':{'arn':'arn:aws:iam::111122223333:user/alice'}}]}";
 
@@ -50,9 +54,9 @@ namespace Tests
         {
             List<AuditEvent> events = new AwsS3Parser("Finance").ParseEvents(WriteLog("AwsS3", S3Log)).ToList();
 
-            Assert.Equal(new[] { "finance/reports/q1.csv", "finance/reports/", "finance" }, events.Select(e => e.ObjectName));
-            Assert.Equal(new[] { "File", "Folder", "Bucket" }, events.Select(e => e.ObjectType));
-            Assert.Equal(new[] { "user/alice", "Root", "user/alice" }, events.Select(e => e.Who));
+            Assert.Equal(new[] { "finance/reports/q1.csv", "finance/reports/", "finance", "N/A", "public/logo.png" }, events.Select(e => e.ObjectName));
+            Assert.Equal(new[] { "File", "Folder", "Bucket", "Bucket", "File" }, events.Select(e => e.ObjectType));
+            Assert.Equal(new[] { "user/alice", "Root", "user/alice", "user/alice", "N/A" }, events.Select(e => e.Who));
             AuditEvent first = events[0];
             Assert.Equal(("AWS S3", "GetObject", "AwsApiEvent", "203.0.113.5", "N/A", "Finance"), (first.ServerName, first.Operation, first.What, first.Where, first.Severity, first.Component));
             Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc).ToLocalTime(), first.When);
@@ -108,7 +112,7 @@ namespace Tests
                 GSuiteItem("chat", GSuiteEvent("message_posted", "{'name':'room_name','value':'Finance room'},{'name':'conversation_type','value':'SPACE'},{'name':'message_id','value':'m1'}")),
                 GSuiteItem("calendar", GSuiteEvent("create_event", "{'name':'event_title','value':'Budget review'},{'name':'calendar_id','value':'alice@example.com'}")),
                 GSuiteItem("admin", GSuiteEvent("CREATE_USER", "{'name':'USER_EMAIL','value':'bob@example.com'}") + "," + GSuiteEvent("CHANGE_SETTING", "{'name':'SETTING_NAME','value':'SESSION_LENGTH'},{'name':'NEW_VALUE','value':'8'}")),
-                GSuiteItem("meet", GSuiteEvent("call_ended", "{'name':'meeting_code','value':'abc'}"), ""),
+                GSuiteItem("meet", GSuiteEvent("call_ended", "{'name':'meeting_code','value':'abc'}"), "").Replace(".000Z", ".123456789Z"),
                 GSuiteItem("gplus", GSuiteEvent("create_post", "{'name':'post_title','value':'Hello'}")),
                 GSuiteItem("drive", GSuiteEvent("view", "{'name':'primary_event','boolValue':false},{'name':'doc_title','value':'Hidden'}"))
             };
@@ -124,6 +128,7 @@ namespace Tests
             Assert.Equal(("GSuite", "edit", "alice@example.com", "203.0.113.5", "", "Finance"), (first.ServerName, first.Operation, first.Who, first.Where, first.Severity, first.Component));
             Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc).ToLocalTime(), first.When);
             Assert.Equal(("N/A", "call_ended", "Finance"), (events[11].Where, events[11].Operation, events[11].Component));
+            Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc).AddTicks(1234568).ToLocalTime(), events[11].When);
         }
 
         //----------------------------------------
@@ -138,7 +143,7 @@ namespace Tests
 
             IEnumerable<AuditEvent> events = new AwsS3Parser("Finance").ParseEvents(log);
 
-            Assert.Equal(new[] { "PutObject", "GetBucketAcl" }, events.Select(e => e.Operation));
+            Assert.Equal(new[] { "PutObject", "GetBucketAcl", "ListBuckets" }, events.Select(e => e.Operation));
         }
 
         //----------------------------------------
