@@ -24,7 +24,7 @@ namespace DataParser
         //-----------------------------------------
         public IEnumerable<AuditEvent> ParseEvents(String filePath)
         {
-            IEnumerable<AuditEvent> x = null;
+            IEnumerable<AuditEvent> events = null;
             try
             {
                 FileInfo f = new FileInfo(filePath);
@@ -37,7 +37,7 @@ namespace DataParser
                 // A file without a Records array yields null, not an empty sequence, so callers
                 // must check for null.
                 if (json != null && json["Records"] != null)
-                    x = (from jEvent in json["Records"] where (string)jEvent["eventSource"] == "s3.amazonaws.com" select jEvent)
+                    events = (from jEvent in json["Records"] where (string)jEvent["eventSource"] == "s3.amazonaws.com" select jEvent)
                         .Select(evt => SelectMapped(evt))
                         .Select(evt => SelectManipulated(evt))
                         .Where(evt => !SpecificationFilters.Satisfied(evt));
@@ -46,7 +46,7 @@ namespace DataParser
             {
                 throw new SysazoCustomException("Error in parsing events for AWS S3", e.GetInnermostException());
             }
-            return x;
+            return events;
         }
 
         //-----------------------------------------
@@ -64,19 +64,17 @@ namespace DataParser
             string severity = "";
             // Times from the log are converted to local time before the event is built.
             when = when.ToLocalTime();
-            AuditEvent ae = new AuditEvent(whereServer, path, objType, who, when, op, what, where, severity, comp);
-            return ae;
+            return new AuditEvent(whereServer, path, objType, who, when, op, what, where, severity, comp);
         }
 
         //------------------------------------------
         protected override AuditEvent SelectManipulated(AuditEvent auditEvent)
         {
             base.SelectManipulated(auditEvent);
-            string[] split0 = { "/" };
-            string[] objArray = (auditEvent.ObjectName ?? "").Split(split0, StringSplitOptions.RemoveEmptyEntries);
+            string[] nameSegments = (auditEvent.ObjectName ?? "").Split('/', StringSplitOptions.RemoveEmptyEntries);
             // Rules are tried in order, so a path with one segment, such as "bucket/", is a Bucket
             // even though it ends with a slash.
-            if (string.IsNullOrEmpty(auditEvent.ObjectType) || auditEvent.Operation == "HeadBucket" || auditEvent.Operation.StartsWith("REST.") || objArray.Length == 1)
+            if (string.IsNullOrEmpty(auditEvent.ObjectType) || auditEvent.Operation == "HeadBucket" || auditEvent.Operation.StartsWith("REST.") || nameSegments.Length == 1)
             {
                 auditEvent.ObjectType = "Bucket";
             }
@@ -94,14 +92,11 @@ namespace DataParser
             {
                 auditEvent.Who = "Root";
             }
-            string[] split1;
             if (!string.IsNullOrEmpty(auditEvent.Who) && auditEvent.Who.StartsWith("arn:"))
             {
-                split1 = new string[] { ":" };
-                string[] strArray = auditEvent.Who.Split(split1, StringSplitOptions.RemoveEmptyEntries);
                 // Only the text after the last colon is kept, so "arn:aws:iam::1:user/x" becomes
                 // "user/x".
-                auditEvent.Who = strArray.Last<string>();
+                auditEvent.Who = auditEvent.Who.Split(':', StringSplitOptions.RemoveEmptyEntries).Last();
             }
             string NA = "N/A";
             if (string.IsNullOrEmpty(auditEvent.Component))
@@ -143,9 +138,7 @@ namespace DataParser
             // Runs after the N/A defaults, so ObjectName is never null at this point.
             if (auditEvent.ObjectName.StartsWith("arn:"))
             {
-                split1 = new string[] { ":" };
-                string[] strArray2 = auditEvent.ObjectName.Split(split1, StringSplitOptions.RemoveEmptyEntries);
-                auditEvent.ObjectName = strArray2.Last<string>();
+                auditEvent.ObjectName = auditEvent.ObjectName.Split(':', StringSplitOptions.RemoveEmptyEntries).Last();
             }
             return auditEvent;
         }
