@@ -23,7 +23,7 @@ namespace DataParser
         //-------------------------------------------
         public IEnumerable<AuditEvent> ParseEvents(string filePath)
         {
-            IEnumerable<AuditEvent> x = null;
+            IEnumerable<AuditEvent> events = null;
             try
             {
                 FileInfo f = new FileInfo(filePath);
@@ -38,7 +38,7 @@ namespace DataParser
                 // Without an events array the result is null; the pipeline is lazy and runs only
                 // when enumerated.
                 if (json != null && json["events"] != null)
-                    x = (from jEvent in json["events"] select jEvent)
+                    events = (from jEvent in json["events"] select jEvent)
                         .Select(evt => SelectMapped(evt))
                         .Select(evt => SelectManipulated(evt))
                         .Where(evt => !SpecificationFilters.Satisfied(evt));
@@ -47,7 +47,7 @@ namespace DataParser
             {
                 throw new SysazoCustomException("Error in parsing events for Dropbox", e.GetInnermostException());
             }
-            return x;
+            return events;
         }
         //---------------------------------------------
         private AuditEvent SelectMapped(JToken evt)
@@ -63,8 +63,7 @@ namespace DataParser
             string comp = componentName;
             string severity = "";
             when = when.ToLocalTime();
-            AuditEvent ae = new AuditEvent(whereServer, path, objType, who, when, op, what, where, severity, comp);
-            return ae;
+            return new AuditEvent(whereServer, path, objType, who, when, op, what, where, severity, comp);
         }
         //------------------------------------------
         protected override AuditEvent SelectManipulated(AuditEvent auditEvent)
