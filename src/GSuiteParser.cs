@@ -88,28 +88,28 @@ namespace DataParser
             {
                 appName = (string)evt["id"]["applicationName"];
             }
-            IGSuiteParser gP = null;
+            IGSuiteParser appParser = null;
             switch (appName)
             {
                 
                 case "drive":
-                    gP = new GDriveParser(this);
+                    appParser = new GDriveParser(this);
                     break;
                 case "login":
-                    gP = new GLoginsParser(this);
+                    appParser = new GLoginsParser(this);
                     break;
                 case "saml":
-                    gP = new GSAMLParser(this);
+                    appParser = new GSAMLParser(this);
                     break;              
                 case "token":
-                    gP = new GTokenParser(this);
+                    appParser = new GTokenParser(this);
                     break;
             }
 
             AuditEvent ae = null;
             // Only apps with no specific parser build an event here; for drive, login, saml and
             // token this returns null.
-            if (gP == null)
+            if (appParser == null)
             {
                 string path = (string)GetFieldObjectName(evt);
                 string objType = (string)GetFieldObjectType(evt);
@@ -133,56 +133,56 @@ namespace DataParser
             {
                 appName = (string)evt["id"]["applicationName"];
             }
-            IGSuiteParser gP = null;
+            IGSuiteParser appParser = null;
             switch (appName)
             {
 
                 case "drive":
-                   gP = new GDriveParser(this);
+                   appParser = new GDriveParser(this);
                     break;
 
                 case "login":
-                    gP = new GLoginsParser(this);
+                    appParser = new GLoginsParser(this);
                     break;
 
                 case "saml":
-                    gP = new GSAMLParser(this);
+                    appParser = new GSAMLParser(this);
                     break;
 
                 case "mobile":
-                    gP = new GMobileParser(this);
+                    appParser = new GMobileParser(this);
                     break;
 
                 case "token":
-                    gP = new GTokenParser(this);
+                    appParser = new GTokenParser(this);
                     break;
 
                 case "groups":
-                    gP = new GGroupParser(this);
+                    appParser = new GGroupParser(this);
                     break;
 
                 case "rules":
-                    gP = new GRulesParser(this);
+                    appParser = new GRulesParser(this);
                     break;
 
                 case "chat":
-                    gP = new GHangoutParser(this);
+                    appParser = new GHangoutParser(this);
                     break;
 
                 case "calendar":
-                    gP = new GCalendarParser(this);
+                    appParser = new GCalendarParser(this);
                     break;
 
                 case "admin":
-                    gP = new GAdminParser(this);
+                    appParser = new GAdminParser(this);
                     break;
             }
 
             List<AuditEvent> aes = null;
-            if (gP != null)
+            if (appParser != null)
             {
                 // Each app parser may split a single item into several audit events.
-                aes = gP.SelectMappedMultiple(evt).ToList();
+                aes = appParser.SelectMappedMultiple(evt).ToList();
             }
             else
             {
@@ -208,13 +208,13 @@ namespace DataParser
         //-------------------------------------------
         public override JToken GetFieldWhere(JToken evt)
         {
-            JToken x = base.GetFieldWhere(evt);
+            JToken where = base.GetFieldWhere(evt);
             // Empty or missing locations become "N/A" so that every event has a Where value.
-            if (x == null || x.ToString() == String.Empty)
+            if (where == null || where.ToString() == String.Empty)
             {
-                x = "N/A";
+                where = "N/A";
             }
-            return x;
+            return where;
         }
         //------------------------------------------
         public string GetFieldComponentName(JToken evt)
@@ -254,51 +254,51 @@ namespace DataParser
         //----------------------------------------------
         public JToken GetEventParameterFieldValue(JToken evt, string fieldName, JObject parameter)
         {
-            JToken x = null;
+            JToken value = null;
             try
             {
                 JToken parameters = evt["parameters"];
                 // First throws when no parameter matches; the catch below then returns null, not
                 // "N/A".
-                JToken parameter0 = (from p in parameters
-                                     where (new EqualityComparerOneValue("name")).Equals(p, parameter)
-                                     select p).First();
-                if (parameter0 != null)
+                JToken matchingParameter = (from p in parameters
+                                            where (new EqualityComparerOneValue("name")).Equals(p, parameter)
+                                            select p).First();
+                if (matchingParameter != null)
                 {
-                    x = parameter0[fieldName];
+                    value = matchingParameter[fieldName];
                 }
                 // A matching parameter without the field gives "N/A".
-                if (x == null)
+                if (value == null)
                 {
-                    x = "N/A";
+                    value = "N/A";
                 }
 
-                else if (x is JArray)
+                else if (value is JArray)
                 {
-                    string raw = x.ToString();
+                    string raw = value.ToString();
                     // Array values lose only their outer brackets, so ["a","b"] becomes the
                     // quoted, comma-separated text inside them, with its line breaks kept.
-                    x = raw.Substring(1, raw.Length - 2);
+                    value = raw.Substring(1, raw.Length - 2);
                 }
             }
             catch (Exception) { }
-            return x;
+            return value;
         }
         //--------------------------------------------
         public bool EventParameterFieldValueExists(JToken evt, string fieldName, JObject parameter)
         {
             // Returns false when the event has no parameters, since the failed query lands in the
             // empty catch.
-            bool x = false;
+            bool exists = false;
             try
             {
                 JToken parameters = evt["parameters"];
-                x = (from p in parameters
-                           where (new EqualityComparerOneValue("name")).Equals(p, parameter)
-                           select p).Any();
+                exists = (from p in parameters
+                          where (new EqualityComparerOneValue("name")).Equals(p, parameter)
+                          select p).Any();
             }
             catch (Exception) { }
-            return x;
+            return exists;
         }
     }
 }
