@@ -226,30 +226,21 @@ namespace DataParser
         {
             string dtString = base.GetFieldWhen(evt).ToString();
 
-            var cultureInfo = new CultureInfo("en-US");
             CultureInfo ci = CultureInfo.CurrentCulture;
-            string isos = "";
-            var formats = new List<string>();
-            formats = ci.DateTimeFormat.GetAllDateTimePatterns().ToList();
-
-            foreach (var item in formats)
-            {
-                isos = isos + item + Environment.NewLine;
-            }
+            List<string> formats = ci.DateTimeFormat.GetAllDateTimePatterns().ToList();
 
             // A day-first pattern is appended to the current culture's patterns so such timestamps
             // still parse.
             if (!formats.Contains("dd/MM/yyyy HH:mm:ss"))
                 formats.Add("dd/MM/yyyy HH:mm:ss");
 
-            DateTime parsedDate = DateTime.Now;
+            DateTime parsedDate;
             // When no pattern matches, such as for an ISO string, the current culture's own
             // parsing is tried, keeping the zone that the text names.
-            if (!DateTime.TryParseExact(dtString, formats.ToArray(), System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsedDate))
+            if (!DateTime.TryParseExact(dtString, formats.ToArray(), CultureInfo.InvariantCulture, DateTimeStyles.None, out parsedDate))
                 DateTime.TryParse(dtString, ci, DateTimeStyles.RoundtripKind, out parsedDate);
             // A value parsed without a zone has Unspecified kind, so ToLocalTime treats it as UTC.
-            parsedDate = parsedDate.ToLocalTime();
-            return (DateTime)parsedDate;
+            return parsedDate.ToLocalTime();
         }
         //----------------------------------------------
         public JToken GetEventParameterFieldValue(JToken evt, string fieldName, JObject parameter)
